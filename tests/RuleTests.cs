@@ -1,0 +1,89 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules that the cities, launchers, missiles and rockets add.
+/// </summary>
+public class RuleTests : GameTest
+{
+	[Fact]
+	public void AHitTakesItsLossDownToZeroWhereTheWreckAndOneExplosionReplaceTheMesh()
+	{
+		run(frameSeconds);
+		City city = boardCities()[0];
+		for (int hit = 0; hit < 4; hit++)
+		{
+			city.hit();
+		}
+		Assert.Equal(10, city.getPopulation());
+		Assert.False(city.isDestroyed());
+		city.hit();
+		city.hit();
+		run(frameSeconds);
+		Assert.Equal(0, city.getPopulation());
+		Assert.True(city.isDestroyed());
+		Assert.Null(game.findChildGameObject(city.gameObject, "CityMesh"));
+		Assert.NotNull(game.findChildGameObject(city.gameObject, "CityMeshDestroyed"));
+
+		Launcher launcher = launchers().Last();
+		launcher.setAmmo(15);
+		launcher.hit();
+		Assert.False(launcher.isDestroyed());
+		launcher.hit();
+		run(frameSeconds);
+		Assert.Equal(0, launcher.getAmmo());
+		Assert.True(launcher.isDestroyed());
+		Assert.NotNull(game.findChildGameObject(launcher.gameObject, "LauncherMeshDestroyed"));
+		Assert.Equal(new[] { "CityExplosion(Clone)", "LauncherExplosion(Clone)" }, tagged("Explosion").Select(obj => obj.name));
+	}
+
+	[Fact]
+	public void AnEmptyOrDestroyedLauncherDoesNotFire()
+	{
+		startWave();
+		launchers()[1].setAmmo(0);
+		press("D");
+		launchers()[0].setAmmo(game.getAmmoHitLoss());
+		launchers()[0].hit();
+		press("W");
+		Assert.Empty(tagged("Rocket"));
+		Assert.DoesNotContain("Sound/Rocket", sounds());
+	}
+
+	[Fact]
+	public void AMissileHitsItsTargetOnArrivalAndIsGone()
+	{
+		game.missileCountBase = 1;
+		game.missileBaseSpeed = 1000.0f;
+		startWave();
+		runUntil(() => tagged("Missile").Length > 0, 4.0f);
+		int standing = boardCities().Sum(city => city.getPopulation()) + launchers().Sum(launcher => launcher.getAmmo());
+		runUntil(() => tagged("Missile").Length == 0, 1.0f);
+		Assert.Equal(standing - 10, boardCities().Sum(city => city.getPopulation()) + launchers().Sum(launcher => launcher.getAmmo()));
+		Assert.StartsWith("Sound/NearExplosion", sounds().Last());
+		Assert.Equal("MissileExplosion(Clone)", tagged("Explosion").Single().name);
+	}
+
+	[Fact]
+	public void ARocketThatWillNotExplodePassesMissilesAndOneThatWillBlowsUpAtItsTarget()
+	{
+		startWave();
+		runUntil(() => tagged("Missile").Length > 0, 4.0f);
+		GameObject missile = tagged("Missile")[0];
+		Vector3 through = missile.transform.position;
+		GameObject model = game.newRocket(through + new Vector3(0.0f, 50.0f, 0.0f), through + new Vector3(0.0f, -50.0f, 0.0f), false);
+		run(1.0f);
+		Assert.True(model == null);
+		Assert.True(missile != null);
+		Assert.Empty(tagged("Explosion"));
+
+		Vector3 target = new Vector3(0.0f, 100.0f, 0.0f);
+		GameObject rocket = game.newRocket(new Vector3(0.0f, 50.0f, 0.0f), target, true);
+		run(0.5f);
+		Assert.True(rocket == null);
+		Assert.Equal(target, tagged("Explosion").Single().transform.position);
+		Assert.True(missile != null);
+		Assert.StartsWith("Sound/Explode", sounds().Last());
+	}
+}
