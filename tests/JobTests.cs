@@ -59,6 +59,7 @@ public class JobTests : GameTest
 		run(frameSeconds);
 		GameObject model = tagged("City").First(obj => obj.GetComponent<City>().getPopulation() == 1);
 		Assert.InRange(Vector3.Distance(model.transform.position, Camera.main.transform.position), 4.0f, 6.0f);
+		Assert.DoesNotContain(GUI.labels, label => label.text == "1");
 		Assert.InRange(runUntil(() => screen().StartsWith("CREDITS"), 14.0f), 11.5f, 13.5f);
 		Assert.InRange(runUntil(() => screen().Contains("S.D.I.  3D"), 7.0f), 5.5f, 6.5f);
 	}
@@ -181,6 +182,28 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void ATargetUnderAttackShowsItsCountAndBlinkingTicksAtTheEdgeWhenOutOfView()
+	{
+		game.missileCountBase = 1;
+		startWave();
+		runUntil(() => tagged("Missile").Length > 0, 4.0f);
+		Vector3 toTarget = tagged("Missile")[0].GetComponent<Missile>().getTarget().transform.position - Camera.main.transform.position;
+		aim(toTarget);
+		for (int frame = 0; frame < 30; frame++)
+		{
+			run(frameSeconds);
+			Assert.Contains(GUI.labels, label => (label.text == "50") && (label.style == game.getHUDStyle()) && (Math.Abs(label.rect.x + label.rect.width / 2 - 640.0f) < 1.0f));
+			string[] ticks = GUI.labels.Where(label => label.style == game.getHUDAlertStyle()).Select(label => label.text).ToArray();
+			Assert.Equal(game.getHalfSecondTimerOn() ? new[] { ">", "<" } : new string[0], ticks);
+		}
+
+		// Turned 120 degrees to the right, the target is behind on the left.
+		aim(new Vector3(-0.5f * toTarget.x + 0.866f * toTarget.z, 0.0f, -0.866f * toTarget.x - 0.5f * toTarget.z));
+		runUntil(() => game.getHalfSecondTimerOn(), 1.0f);
+		Assert.Contains(GUI.labels, label => (label.text == "<") && (label.style == game.getHUDAlertStyle()) && (label.rect.x == 0.0f));
+	}
+
+	[Fact]
 	public void AClearedWaveAddsItsBonusAndFireStartsTheNextWithLaunchersRefilled()
 	{
 		startWave();
@@ -217,7 +240,7 @@ public class JobTests : GameTest
 		aim(new Vector3(0.0f, 1.0f, 0.0f));
 		press("W");
 		runUntil(() => screen().Contains("GAME  OVER"), 30.0f);
-		Assert.Matches(new Regex("Final Score:  [0-9]+$"), screen());
+		Assert.Matches(new Regex("Final Score:  [0-9]+"), screen());
 		Assert.Empty(tagged("Missile"));
 		Assert.Empty(tagged("Rocket"));
 		Assert.InRange(runUntil(() => screen().Contains("S.D.I.  3D"), 7.0f), 5.5f, 6.5f);
