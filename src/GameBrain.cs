@@ -275,7 +275,7 @@ public class GameBrain : MonoBehaviour
 		int totalTargets = cities.Length + launchers.Length;
 		// Indices below cities.Length select a city. The rest are shifted down to index the
 		// launchers.
-		int launchFromIndex = (int)Random.Range(0.0f, (float)totalTargets);
+		int launchFromIndex = Random.Range(0, totalTargets);
 		if (launchFromIndex < cities.Length)
 		{
 			startObject = cities[launchFromIndex];
@@ -327,10 +327,7 @@ public class GameBrain : MonoBehaviour
 				int launchToIndex = 0;
 				do
 				{
-					// Random.Range with float bounds can return the upper bound. The int cast then
-					// gives totalTargets, one past the end of the combined arrays, so an index of
-					// totalTargets is possible.
-					launchToIndex = (int)Random.Range(0.0f, (float)totalTargets);
+					launchToIndex = Random.Range(0, totalTargets);
 				}
 				while ((launchToIndex == lastTargetId) && (survivingTargetCount > 1));
 				
@@ -341,9 +338,13 @@ public class GameBrain : MonoBehaviour
 				}
 				else
 				{
-					launchToIndex -= cities.Length;
-					targetObject = launchers[launchToIndex];
+					targetObject = launchers[launchToIndex - cities.Length];
 					goodTargetFound = !targetObject.GetComponentInChildren<Launcher>().isDestroyed();
+				}
+				
+				if (goodTargetFound)
+				{
+					lastTargetId = launchToIndex;
 				}
 			}
 			while (!goodTargetFound);
@@ -1379,7 +1380,7 @@ public class GameBrain : MonoBehaviour
 	
 	public AudioClip getAirExplosionSound()
 	{
-		return soundAirExplosions[(int)Random.Range(0.0f, (float)soundAirExplosions.Length)];
+		return soundAirExplosions[Random.Range(0, soundAirExplosions.Length)];
 	}
 	
 	public int getAmmoHitLoss()
@@ -1389,7 +1390,7 @@ public class GameBrain : MonoBehaviour
 	
 	public AudioClip getGroundExplosionSound()
 	{
-		return soundGroundExplosions[(int)Random.Range(0.0f, (float)soundGroundExplosions.Length)];
+		return soundGroundExplosions[Random.Range(0, soundGroundExplosions.Length)];
 	}
 	
 	public bool getHalfSecondTimerOn()

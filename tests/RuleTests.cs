@@ -66,6 +66,29 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void EachMissileGoesToAStandingTargetOtherThanTheLastOnes()
+	{
+		game.missileCountBase = 60.0f;
+		game.missileIntervalBase = 0.0f;
+		startWave();
+		foreach (City city in boardCities().Skip(2))
+		{
+			for (int hit = 0; hit < 5; hit++)
+			{
+				city.hit();
+			}
+		}
+		run(2.0f);
+		GameObject[] targets = tagged("Missile").Select(missile => missile.GetComponent<Missile>().getTarget()).ToArray();
+		Assert.Equal(60, targets.Length);
+		Assert.All(targets, target => Assert.False(target.GetComponent<Target>().isDestroyed()));
+		for (int i = 1; i < targets.Length; i++)
+		{
+			Assert.NotSame(targets[i - 1], targets[i]);
+		}
+	}
+
+	[Fact]
 	public void ARocketThatWillNotExplodePassesMissilesAndOneThatWillBlowsUpAtItsTarget()
 	{
 		startWave();
