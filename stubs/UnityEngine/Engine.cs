@@ -133,7 +133,8 @@ namespace UnityEngine
 			assets[path] = asset;
 			if (asset is GameObject)
 			{
-				Host.scene.RemoveAll(obj => ((GameObject)asset).GetComponentsInChildren<Transform>().Contains(obj.transform));
+				Transform[] parts = ((GameObject)asset).GetComponentsInChildren<Transform>();
+				Host.scene.RemoveAll(obj => parts.Contains(obj.transform));
 			}
 		}
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 	public static class Host
 	{
 		internal static List<GameObject> scene = new List<GameObject>();
-		private static List<KeyValuePair<GameObject, float>> pendingDestroys = new List<KeyValuePair<GameObject, float>>();
+		private static List<(GameObject obj, float seconds)> pendingDestroys = new List<(GameObject obj, float seconds)>();
 
 		/// <summary>
 		/// Empties the world and sets the screen size.
@@ -35,6 +35,11 @@ namespace UnityEngine
 			return scene.Where(obj => obj.activeInHierarchy);
 		}
 
+		private static List<T> activeComponents<T>()
+		{
+			return activeObjects().SelectMany(obj => obj.allComponents()).OfType<T>().ToList();
+		}
+
 		/// <summary>
 		/// One frame of the given seconds: Start where due, Update, OnGUI, particle systems, then
 		/// the destroys that are due.
@@ -42,7 +47,7 @@ namespace UnityEngine
 		public static void frame(float seconds)
 		{
 			Time.deltaTime = seconds * Time.timeScale;
-			List<MonoBehaviour> behaviours = activeObjects().SelectMany(obj => obj.allComponents()).OfType<MonoBehaviour>().ToList();
+			List<MonoBehaviour> behaviours = activeComponents<MonoBehaviour>();
 			foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.started))
 			{
 				behaviour.started = true;
@@ -55,19 +60,16 @@ namespace UnityEngine
 			GUI.labels.Clear();
 			GUI.matrix = Matrix4x4.identity;
 			sendMessage("OnGUI");
-			foreach (ParticleSystem particles in activeObjects().SelectMany(obj => obj.allComponents()).OfType<ParticleSystem>())
+			foreach (ParticleSystem particles in activeComponents<ParticleSystem>())
 			{
 				particles.time += Time.deltaTime;
 			}
 			Input.endFrame();
-			for (int i = 0; i < pendingDestroys.Count; i++)
-			{
-				pendingDestroys[i] = new KeyValuePair<GameObject, float>(pendingDestroys[i].Key, pendingDestroys[i].Value - Time.deltaTime);
-			}
-			foreach (KeyValuePair<GameObject, float> due in pendingDestroys.Where(pending => pending.Value <= 0.0f).ToList())
+			pendingDestroys = pendingDestroys.Select(pending => (pending.obj, pending.seconds - Time.deltaTime)).ToList();
+			foreach ((GameObject obj, float seconds) due in pendingDestroys.Where(pending => pending.seconds <= 0.0f).ToList())
 			{
 				pendingDestroys.Remove(due);
-				remove(due.Key);
+				remove(due.obj);
 			}
 		}
 
@@ -76,7 +78,7 @@ namespace UnityEngine
 		/// </summary>
 		public static void sendMessage(string message)
 		{
-			foreach (MonoBehaviour behaviour in activeObjects().SelectMany(obj => obj.allComponents()).OfType<MonoBehaviour>().ToList())
+			foreach (MonoBehaviour behaviour in activeComponents<MonoBehaviour>())
 			{
 				send(behaviour, message);
 			}
@@ -104,7 +106,7 @@ namespace UnityEngine
 
 		internal static void destroyAfter(GameObject obj, float seconds)
 		{
-			pendingDestroys.Add(new KeyValuePair<GameObject, float>(obj, seconds));
+			pendingDestroys.Add((obj, seconds));
 		}
 
 		internal static void remove(GameObject obj)
