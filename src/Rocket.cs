@@ -38,6 +38,15 @@ public class Rocket : MonoBehaviour
 		transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
 		bool arrived = (Vector3.Distance(transform.position, target) == 0.0f);
 
+		if (!willExplode)
+		{
+			if (arrived)
+			{
+				Object.Destroy(gameObject);
+			}
+			return;
+		}
+
 		List<GameObject> missilesInRange = new List<GameObject>();
 		foreach (GameObject missile in GameObject.FindGameObjectsWithTag("Missile"))
 		{
@@ -46,23 +55,20 @@ public class Rocket : MonoBehaviour
 				missilesInRange.Add(missile);
 			}
 		}
+		if (!arrived && (missilesInRange.Count == 0))
+		{
+			return;
+		}
 
-		if (willExplode && (arrived || (missilesInRange.Count > 0)))
+		game.newRocketExplosion(transform.position);
+		game.PlayClipAtLocation(game.getAirExplosionSound(), transform.position);
+		foreach (GameObject missile in missilesInRange)
 		{
-			game.newRocketExplosion(transform.position);
-			game.PlayClipAtLocation(game.getAirExplosionSound(), transform.position);
-			foreach (GameObject missile in missilesInRange)
-			{
-				game.newMissileExplosion(missile.transform.position);
-				game.addScoreForMissileHit();
-				game.decrementMissilesRemaining();
-				Object.Destroy(missile);
-			}
-			Object.Destroy(gameObject);
+			game.newMissileExplosion(missile.transform.position);
+			game.addScoreForMissileHit();
+			game.decrementMissilesRemaining();
+			Object.Destroy(missile);
 		}
-		else if (arrived)
-		{
-			Object.Destroy(gameObject);
-		}
+		Object.Destroy(gameObject);
 	}
 }
