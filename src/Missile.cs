@@ -26,10 +26,15 @@ public class Missile : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Flies straight at the target; on arrival hits it, blows up and is gone.
+	/// Flies straight at the target; on arrival hits it, blows up and is gone. One that is no
+	/// longer tagged Missile has been dealt with this frame and only waits for its destroy.
 	/// </summary>
 	private void Update()
 	{
+		if (gameObject.tag != "Missile")
+		{
+			return;
+		}
 		Vector3 goal = target.transform.position;
 		transform.position = Vector3.MoveTowards(transform.position, goal, speed * Time.deltaTime);
 		if (Vector3.Distance(transform.position, goal) > 0.0f)
@@ -40,6 +45,7 @@ public class Missile : MonoBehaviour
 		GameBrain.instance.newMissileExplosion(goal);
 		GameBrain.instance.PlayClipAtLocation(GameBrain.instance.getGroundExplosionSound(), goal);
 		GameBrain.instance.decrementMissilesRemaining();
+		gameObject.tag = "Untagged";
 		Object.Destroy(gameObject);
 	}
 }

@@ -30,7 +30,8 @@ public class Rocket : MonoBehaviour
 	/// <summary>
 	/// Flies straight to the target. One that will explode blows up there, or as soon as a missile
 	/// is within the explosion size, and takes every such missile with it; one that won't is only
-	/// removed at the target.
+	/// removed at the target. A missile taken is untagged at once, so it is counted only once even
+	/// though its destroy waits for the end of the frame.
 	/// </summary>
 	private void Update()
 	{
@@ -67,6 +68,7 @@ public class Rocket : MonoBehaviour
 			game.newMissileExplosion(missile.transform.position);
 			game.addScoreForMissileHit();
 			game.decrementMissilesRemaining();
+			missile.tag = "Untagged";
 			Object.Destroy(missile);
 		}
 		Object.Destroy(gameObject);

@@ -109,4 +109,28 @@ public class RuleTests : GameTest
 		Assert.True(missile != null);
 		Assert.StartsWith("Sound/Explode", sounds().Last());
 	}
+
+	[Fact]
+	public void AMissileThatARocketTakesInTheFrameItLandsCountsOnce()
+	{
+		game.missileCountBase = 2.0f;
+		game.missileBaseSpeed = 900.0f;
+		game.rocketExplosionSize = 30.0f;
+		startWave();
+		runUntil(() => tagged("Missile").Length > 0, 4.0f);
+		Missile first = tagged("Missile")[0].GetComponent<Missile>();
+		first.setSpeed(100000.0f);
+		Vector3 landing = first.getTarget().transform.position;
+		// Rockets that wait at every city and launcher: the first missile moves before them and lands
+		// in one frame; the second, 30 a frame, comes within their reach of 30 in the frame that it
+		// lands, and the rocket there moves first.
+		foreach (GameObject target in tagged("City").Concat(tagged("Launcher")))
+		{
+			game.newRocket(target.transform.position, target.transform.position + new Vector3(0.0f, 1000.0f, 0.0f), true).GetComponent<Rocket>().setSpeed(0.0f);
+		}
+		runUntil(() => screen().Contains("Complete!"), 8.0f);
+		Assert.Equal(15, tagged("Rocket").Length);
+		Assert.Contains(tagged("Rocket"), rocket => Vector3.Distance(rocket.transform.position, landing) == 0.0f);
+		Assert.Contains("Score:  " + (25 + 250 + boardCities().Sum(city => city.getPopulation()) + 3 * launchers().Sum(launcher => launcher.getAmmo())), screen());
+	}
 }
