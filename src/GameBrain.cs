@@ -364,7 +364,7 @@ public class GameBrain : MonoBehaviour
 		
 		for (int i=0; i<totalObjects; i++)
 		{
-			float percentAround = (float)i/(float)totalObjects;	
+			float percentAround = i / totalObjects;	
 			float amountAround = percentAround * Mathf.PI * 2.0f;
 			
 			if (i % 4 == 0) // Launcher
@@ -471,7 +471,7 @@ public class GameBrain : MonoBehaviour
 			float x = screenSize.x;
 			float y = screenSize.y;
 
-			float currentRatio = (float)x / (float)y;
+			float currentRatio = x / y;
 			float guiScale = 1.0f;
 			Vector3 matrixOffset = Vector3.zero;
 			
@@ -835,10 +835,10 @@ public class GameBrain : MonoBehaviour
 
 		// GUI y grows downward and screen y grows upward, hence guiHeight minus the line position.
 		// The positions are spaced by the text line height so each model sits beside its label.
-		attractModeRocketScreenPosition = (Vector3)GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - line1y)); 
-		attractModeMissileScreenPosition = (Vector3)GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - (line1y + s1size.y*lineAdjust))); 
-		attractModeCityScreenPosition = (Vector3)GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - (line1y + s1size.y*lineAdjust*2 + 10))); 
-		attractModeLauncherScreenPosition = (Vector3)GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - (line1y + s1size.y*lineAdjust*3)));
+		attractModeRocketScreenPosition = GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - line1y)); 
+		attractModeMissileScreenPosition = GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - (line1y + s1size.y*lineAdjust))); 
+		attractModeCityScreenPosition = GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - (line1y + s1size.y*lineAdjust*2 + 10))); 
+		attractModeLauncherScreenPosition = GUIUtility.GUIToScreenPoint(new Vector2(guiWidth/2, guiHeight - (line1y + s1size.y*lineAdjust*3)));
 	}
 	
 	private void ATTRACT_MODE_doRotator()
@@ -1540,7 +1540,7 @@ public class GameBrain : MonoBehaviour
 		GameObject aso = new GameObject("TempAudio");
 		aso.transform.position = pos; // set the temp audio source's position
 		
-		AudioSource a_s = aso.AddComponent<AudioSource>() as AudioSource;
+		AudioSource a_s = aso.AddComponent<AudioSource>();
 		a_s.clip = clip; // define the clip
 		a_s.volume = 1.0f;
 		a_s.rolloffMode = AudioRolloffMode.Linear;
