@@ -286,9 +286,7 @@ public class GameBrain : MonoBehaviour
 			startObject = launchers[launchFromIndex];
 		}
 		
-		Vector3 entryPoint = new Vector3(startObject.transform.position.x, entryPointAltitude, startObject.transform.position.z);
-		
-		return entryPoint;
+		return new Vector3(startObject.transform.position.x, entryPointAltitude, startObject.transform.position.z);
 	}
 	
 	private GameObject findTarget()
@@ -448,9 +446,7 @@ public class GameBrain : MonoBehaviour
 		
 		Missile missile = missileObject.GetComponentInChildren<Missile>();
 		
-		// Speed
-		float mSpeed = missileBaseSpeed + ((gameWave - 1) * missileSpeedIncrease);
-		missile.setSpeed(mSpeed);
+		missile.setSpeed(missileBaseSpeed + ((gameWave - 1) * missileSpeedIncrease));
 		
 		missile.setTarget(target);
 		
@@ -1471,14 +1467,12 @@ public class GameBrain : MonoBehaviour
 	
 	public GameObject newCityMeshDestroyed()
 	{
-		GameObject newMeshObject = (GameObject)Object.Instantiate(objectCityMeshDestroyed);
-		return newMeshObject;
+		return (GameObject)Object.Instantiate(objectCityMeshDestroyed);
 	}
 	
 	public GameObject newLauncherMeshDestroyed()
 	{
-		GameObject newMeshObject = (GameObject)Object.Instantiate(objectLauncherMeshDestroyed);
-		return newMeshObject;
+		return (GameObject)Object.Instantiate(objectLauncherMeshDestroyed);
 	}
 	
 	public GameObject newRocket(Vector3 start, Vector3 target, bool willExplode)
