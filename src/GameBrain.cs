@@ -889,7 +889,7 @@ public class GameBrain : MonoBehaviour
 	private void stateEnter_ATTRACT_MODE()
 	{
 		attractModeRotator = 0.0f;
-		attractModeShowing = 0;
+		attractModeShowing = attractModeShowTitle;
 		ATTRACT_MODE_prepareInstructions();
 		generateGameBoard();
 		hideCrosshair();
@@ -992,7 +992,7 @@ public class GameBrain : MonoBehaviour
 		generateGameBoard();
 		gameScore = 0;
 		currentLevelMusic = 0;
-		startGameShowing = 0;
+		startGameShowing = startGameShowInstructions;
 		ATTRACT_MODE_prepareInstructions();
 		
 		startGameMusic = PlayClipAtLocation(soundIntroMusic, Vector3.zero);
